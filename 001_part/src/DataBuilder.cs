@@ -461,7 +461,7 @@ public sealed class DataBuilder : global::ProtoBuf.Meta.TypeModel
     protected override int GetKeyImpl(global::System.Type type) => 
       ((IList<global::System.Type>) DataBuilder.knownTypes).IndexOf(type);
 
-    protected internal override void Serialize(
+    protected override void Serialize(
       int key,
       object value,
       global::ProtoBuf.ProtoWriter writer)
@@ -490,7 +490,7 @@ public sealed class DataBuilder : global::ProtoBuf.Meta.TypeModel
         }
     }
 
-    protected internal override object Deserialize(
+    protected override object Deserialize(
       int key,
       object value,
       global::ProtoBuf.ProtoReader source)

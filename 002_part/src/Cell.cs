@@ -3,6 +3,8 @@ using UnityEngine;
 
 public class Cell : MonoBehaviour
 {
+	public const int MAX_WALL_COUNT = 4;
+
 	public enum TYPE
 	{
 		BEGIN = 0,

@@ -120,6 +120,55 @@ public class Maze : MonoBehaviour
 
 	}
 
+	/// <summary>
+	/// Carves a board from the seed. The ball begins where the carving began and the goal is the
+	/// far end of the longest route from there.
+	/// </summary>
+	public void NewGame(int seed, Point size, MODE mode)
+	{
+		if( OnWillBeginGameForSeed != null )
+			OnWillBeginGameForSeed( seed, size );
+
+		MazeGenerator.Cell[] maze = generator.GetMaze( seed, size );
+		MazeGenerator.Info info = generator.GetMazeInfos( seed, size, maze );
+		int beginIndex = info.path[ 0 ].index;
+		int endIndex = info.path[ info.path.Count - 1 ].index;
+
+		NewGame( new Level( ConvertToCellDatas( maze, size.x ), seed, size, beginIndex, endIndex, mode ) );
+
+		if( OnDidBeginGameForSeed != null )
+			OnDidBeginGameForSeed();
+	}
+
+	/// <summary>
+	/// Starts a stored level; its height is the cell count divided by its width.
+	/// </summary>
+	public void NewGame(Data.Level level, MODE mode)
+	{
+		MazeGenerator.Cell[] maze = MazeGenerator.ConvertStringToCells( level.mazeStr );
+		Point size = new Point( level.width, maze.Length / level.width );
+
+		NewGame( new Level( ConvertToCellDatas( maze, level.width ), level.seed, size, level.beginIndex, level.endIndex, mode ) );
+	}
+
+	CellData[] ConvertToCellDatas(MazeGenerator.Cell[] maze, int width)
+	{
+		CellData[] result = new CellData[ maze.Length ];
+
+		for (int i = 0; i < maze.Length; i++)
+		{
+			Cell.WALL[] walls = new Cell.WALL[ MAX_DIR_COUNT ];
+			for (int j = 0; j < walls.Length; j++)
+			{
+				walls[j] = (Cell.WALL)maze[i].wall[j];
+			}
+
+			result[i] = new CellData( i, new Point( i % width, i / width ), walls, Cell.TYPE.NONE );
+		}
+
+		return result;
+	}
+
 	public void MoveBallWithDirection(DIR direction)
 	{
 		// 만약 현재 상태가 플레이 중이 아니면 무시
