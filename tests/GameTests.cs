@@ -32,9 +32,10 @@ public class GameTests
 	}
 
 	/// <summary>
-	/// At each stop, moves toward the cell one step nearer the goal.
+	/// At each stop, moves toward the cell one step nearer the goal. With stopOnGoalRoute it
+	/// returns as soon as the route to the goal is queued.
 	/// </summary>
-	static void PlayToGoal(Maze maze)
+	static void PlayToGoal(Maze maze, bool stopOnGoalRoute = false)
 	{
 		Dictionary<Cell, int> distance = new Dictionary<Cell, int> { { maze.Cells[maze.LevelData.endIndex], 0 } };
 		Queue<Cell> queue = new Queue<Cell>(distance.Keys);
@@ -55,6 +56,8 @@ public class GameTests
 				if (!ball.WillStuck(dir) && distance[Next(maze, ball, dir)] < distance[ball])
 					maze.MoveBallWithDirection(dir);
 			}
+			if (stopOnGoalRoute && maze.State == Maze.STATE.FINISHING)
+				return;
 			Program.PlayUntilRest(maze);
 		}
 	}
@@ -121,6 +124,28 @@ public class GameTests
 
 		Assert.Same(begin, Program.BallCell(maze));
 		Assert.Null(maze.LastPath);
+	}
+
+	[Fact]
+	public void BackOnTheGoalRouteCancelsItOrWalksItBackAndPlayGoesOn()
+	{
+		Maze maze = StartStoredLevel();
+		PlayToGoal(maze, true);
+		Cell branch = Program.BallCell(maze);
+
+		maze.ReturnToPreviousBranchRoad();
+		Assert.Equal(Maze.STATE.PLAYING, maze.State);
+		PlayToGoal(maze, true);
+		MonoBehaviour.PlayFrame();
+		MonoBehaviour.PlayFrame();
+		Assert.Equal(BallPath.STATE.PASSING, maze.LastPath.State);
+		maze.ReturnToPreviousBranchRoad();
+		Program.PlayUntilRest(maze);
+		Assert.Equal(Maze.STATE.PLAYING, maze.State);
+		Assert.Same(branch, Program.BallCell(maze));
+
+		PlayToGoal(maze);
+		Assert.Equal(Maze.STATE.FINISHED, maze.State);
 	}
 
 	[Fact]

@@ -281,6 +281,9 @@ public class Maze : MonoBehaviour
 		{
 			LastPath.State = BallPath.STATE.RETURN;
 		}
+
+		if( State == STATE.FINISHING )
+			State = STATE.PLAYING;
 	}
 
 	public void ForceToFinish()
