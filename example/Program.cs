@@ -130,7 +130,7 @@ public static class Program
 
 	static string Name(Cell cell)
 	{
-		return cell.Cooldinate.x + "," + cell.Cooldinate.y;
+		return cell.Coordinate.x + "," + cell.Coordinate.y;
 	}
 
 	/// <summary>

@@ -24,7 +24,7 @@ public class Cell : MonoBehaviour
 	}
 
 	public int Index { get; private set; }
-	public Point Cooldinate { get; private set; }
+	public Point Coordinate { get; private set; }
 	public Cell.TYPE Type { get; protected set; }
 	public Cell.WALL[] WallStates
 	{
@@ -61,10 +61,10 @@ public class Cell : MonoBehaviour
 	/// </summary>
 	private Cell.WALL[] wallStates = new Cell.WALL[4];
 
-	public void Init(int _index, Point _cooldinate, Cell.WALL[] _wallState, Cell.TYPE _type)
+	public void Init(int _index, Point _coordinate, Cell.WALL[] _wallState, Cell.TYPE _type)
 	{
 		this.Index = _index;
-		this.Cooldinate = _cooldinate;
+		this.Coordinate = _coordinate;
 		this.Type = _type;
 
 		this.UpdateWalls(_wallState);
@@ -94,7 +94,7 @@ public class Cell : MonoBehaviour
 				break;
 		}
 
-		return new Point(this.Cooldinate.x + p.x, this.Cooldinate.y + p.y);
+		return new Point(this.Coordinate.x + p.x, this.Coordinate.y + p.y);
 	}
 
 	public bool WillStuck(Maze.DIR dir)

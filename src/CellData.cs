@@ -4,14 +4,14 @@
 public class CellData
 {
 	public int index;
-	public Point cooldinate;
+	public Point coordinate;
 	public Cell.WALL[] wallStates;
 	public Cell.TYPE type;
 
-	public CellData(int _index, Point _cooldinate, Cell.WALL[] _wallStates, Cell.TYPE _type)
+	public CellData(int _index, Point _coordinate, Cell.WALL[] _wallStates, Cell.TYPE _type)
 	{
 		this.index = _index;
-		this.cooldinate = _cooldinate;
+		this.coordinate = _coordinate;
 		this.type = _type;
 		this.wallStates = _wallStates;
 	}

@@ -344,7 +344,7 @@ public class Maze : MonoBehaviour
 				Vector3 position = new Vector3(x * CellScale, y * CellScale, 0);
 				
 				cell.Init( index, new Point( x, y ), walls, cellType );
-				ForceDrawForBoarderWall(cell);
+				ForceDrawForBorderWall(cell);
 				cell.transform.localPosition = position;
 				cell.transform.localScale = Vector3.one * CellScale;
 
@@ -472,10 +472,10 @@ public class Maze : MonoBehaviour
 			}
 			else
 			{
-				BallPath reservatedPath = GetFirstWillPath();
-				if( reservatedPath != null )
+				BallPath reservedPath = GetFirstWillPath();
+				if( reservedPath != null )
 				{
-					currentBallPath = reservatedPath;
+					currentBallPath = reservedPath;
 					currentBallPath.State = BallPath.STATE.PASSING;
 					if (Data.Root.Data.data.record.EnablePreviousPath)
 					{
@@ -774,7 +774,7 @@ public class Maze : MonoBehaviour
 		return false;
 	}
 	
-	void ForceDrawForBoarderWall( Cell cell )
+	void ForceDrawForBorderWall( Cell cell )
 	{
 		// Index / Size.x is the row and Index % Size.x the column. Outer walls are shown on the
 		// top row, right column, bottom row and left column.
@@ -884,19 +884,19 @@ public class Maze : MonoBehaviour
 		// Pushes the last vertex half a line width further along the final segment. Example: width
 		// 10 gives a line width of 0.1 and a push of 0.05. Needs at least two points and edits the
 		// list in place.
-		float extendition = GetLineWidth() * 0.5f;
+		float extension = GetLineWidth() * 0.5f;
 		if( roundedPath[ roundedPath.Count - 1 ].y - roundedPath[ roundedPath.Count - 2 ].y == 0.0f )
 		{
 			bool toRight = ( (roundedPath[ roundedPath.Count - 1 ].x - roundedPath[ roundedPath.Count - 2 ].x) >= 0.0f );
 			Vector3 extended = roundedPath[ roundedPath.Count - 1 ];
-			extended.x += extendition * ( toRight ? 1.0f : -1.0f );
+			extended.x += extension * ( toRight ? 1.0f : -1.0f );
 			roundedPath[ roundedPath.Count - 1 ] = extended;
 		}
 		else
 		{
 			bool toUp = ( (roundedPath[ roundedPath.Count - 1 ].y - roundedPath[ roundedPath.Count - 2 ].y) >= 0.0f );
 			Vector3 extended = roundedPath[ roundedPath.Count - 1 ];
-			extended.y += extendition * ( toUp ? 1.0f : -1.0f );
+			extended.y += extension * ( toUp ? 1.0f : -1.0f );
 			roundedPath[ roundedPath.Count - 1 ] = extended;
 		}
 		
@@ -962,7 +962,7 @@ public class Maze : MonoBehaviour
 		}
 		
 		int count = 0;
-		bool foundASC = false;
+		bool stoppedMatching = false;
 		// Counts how many cells of the player's routes, in order, match the start of the hint
 		// path.
 		for (int i = 0; i < ballPaths.Count; i++)
@@ -971,18 +971,18 @@ public class Maze : MonoBehaviour
 			{
 				if( count >= wayToGoalCells.Count )
 				{
-					foundASC = true;
+					stoppedMatching = true;
 					break;
 				}
 				if( wayToGoalCells[count].Index != ballPaths[i].cells[j].Index )
 				{
-					foundASC = true;
+					stoppedMatching = true;
 					break;
 				}
 				count++;
 			}
 			
-			if( foundASC )
+			if( stoppedMatching )
 				break;
 
 			// Each route starts on the previous route's last cell, so that shared junction is

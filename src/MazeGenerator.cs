@@ -9,7 +9,7 @@ using PriveLio.Diagnostics;
 /// </summary>
 public class MazeGenerator 
 {
-	#region Pubic
+	#region Public
 	/// <summary>
 	/// Carves a maze starting from the middle index. When the step count passes a random threshold,
 	/// it jumps to a held cell, so more corridors branch off.
