@@ -6,9 +6,7 @@ public sealed class DataBuilder : global::ProtoBuf.Meta.TypeModel
 {
     private static void Write(Data.Level level, global::ProtoBuf.ProtoWriter writer)
     {
-        global::System.Type type;
-        object o = level;
-        type = o.GetType();
+        global::System.Type type = level.GetType();
 
         // Only the exact type is handled; a subclass would lose its own fields, so it is rejected.
         if (type != typeof (Data.Level))
@@ -16,36 +14,36 @@ public sealed class DataBuilder : global::ProtoBuf.Meta.TypeModel
 
         // Zero is the default and is not written; a reader leaves the field at its default, so 0
         // round-trips without taking space.
-        int num = level.seed;
+        int seed = level.seed;
         
-        if (num != 0)
+        if (seed != 0)
         {
           global::ProtoBuf.ProtoWriter.WriteFieldHeader(1, global::ProtoBuf.WireType.Variant, writer);
-          global::ProtoBuf.ProtoWriter.WriteInt32(num, writer);
+          global::ProtoBuf.ProtoWriter.WriteInt32(seed, writer);
         }
 
-        int num1 = level.width;
+        int width = level.width;
         
-        if (num1 != 0)
+        if (width != 0)
         {
           global::ProtoBuf.ProtoWriter.WriteFieldHeader(2, global::ProtoBuf.WireType.Variant, writer);
-          global::ProtoBuf.ProtoWriter.WriteInt32(num1, writer);
+          global::ProtoBuf.ProtoWriter.WriteInt32(width, writer);
         }
 
-        int num2 = level.beginIndex;
+        int beginIndex = level.beginIndex;
         
-        if (num2 != 0)
+        if (beginIndex != 0)
         {
           global::ProtoBuf.ProtoWriter.WriteFieldHeader(3, global::ProtoBuf.WireType.Variant, writer);
-          global::ProtoBuf.ProtoWriter.WriteInt32(num2, writer);
+          global::ProtoBuf.ProtoWriter.WriteInt32(beginIndex, writer);
         }
 
-        int num3 = level.endIndex;
+        int endIndex = level.endIndex;
         
-        if (num3 != 0)
+        if (endIndex != 0)
         {
           global::ProtoBuf.ProtoWriter.WriteFieldHeader(4, global::ProtoBuf.WireType.Variant, writer);
-          global::ProtoBuf.ProtoWriter.WriteInt32(num3, writer);
+          global::ProtoBuf.ProtoWriter.WriteInt32(endIndex, writer);
         }
 
         string mazeStr = level.mazeStr;
@@ -81,61 +79,61 @@ public sealed class DataBuilder : global::ProtoBuf.Meta.TypeModel
                 if (level == null)
                   global::ProtoBuf.ProtoReader.NoteObject(level = new Data.Level(), reader);
 
-                int num = reader.ReadInt32();
+                int seed = reader.ReadInt32();
                 
                 if (level != null)
-                  level.seed = num;
+                  level.seed = seed;
             }
             else if (fieldNumber == 2)
             {
                 if (level == null)
                     global::ProtoBuf.ProtoReader.NoteObject(level = new Data.Level(), reader);
 
-                int num1 = reader.ReadInt32();
+                int width = reader.ReadInt32();
                 
                 if (level != null)
-                   level.width = num1;
+                   level.width = width;
             }
             else if (fieldNumber == 3)
             {
                 if (level == null)
                     global::ProtoBuf.ProtoReader.NoteObject(level = new Data.Level(), reader);
                 
-                int num2 = reader.ReadInt32();
+                int beginIndex = reader.ReadInt32();
                 
                 if (level != null)
-                   level.beginIndex = num2;
+                   level.beginIndex = beginIndex;
             }
             else if (fieldNumber == 4)
             {
                 if (level == null)
                     global::ProtoBuf.ProtoReader.NoteObject(level = new Data.Level(), reader);
 
-                int num3 = reader.ReadInt32();
+                int endIndex = reader.ReadInt32();
                 
                 if (level != null)
-                   level.endIndex = num3;
+                   level.endIndex = endIndex;
             }
             else if (fieldNumber == 5)
             {
                 if (level == null)
                     global::ProtoBuf.ProtoReader.NoteObject(level = new Data.Level(), reader);
                 
-                string str = reader.ReadString();
+                string mazeStr = reader.ReadString();
                 
                 // A null string leaves the current value in place.
-                if (str != null)
-                  level.mazeStr = str;
+                if (mazeStr != null)
+                  level.mazeStr = mazeStr;
             }
             else if (fieldNumber == 100)
             {
                 if (level == null)
                     global::ProtoBuf.ProtoReader.NoteObject(level = new Data.Level(), reader);
 
-                string str1 = reader.ReadString();
+                string key = reader.ReadString();
                 
-                if (str1 != null)
-                  level.key = str1;
+                if (key != null)
+                  level.key = key;
             }
             else
             {
@@ -154,9 +152,7 @@ public sealed class DataBuilder : global::ProtoBuf.Meta.TypeModel
 
     private static void Write(Data.Package data, global::ProtoBuf.ProtoWriter writer)
     {
-        global::System.Type type;
-        object obj = (object) data;
-        type = obj.GetType();
+        global::System.Type type = data.GetType();
 
         if (type != typeof (Data.Package))
         {
@@ -169,11 +165,9 @@ public sealed class DataBuilder : global::ProtoBuf.Meta.TypeModel
         
         if (mazes != null)
         {
-          Data.Level[] levelArray = mazes;
-          
-          for (int i = 0; i < levelArray.Length; ++i)
+          for (int i = 0; i < mazes.Length; ++i)
           {
-            Data.Level level = levelArray[i];
+            Data.Level level = mazes[i];
 
             if (level != null)
             {
@@ -183,7 +177,7 @@ public sealed class DataBuilder : global::ProtoBuf.Meta.TypeModel
               
               // StartSubItem and EndSubItem must wrap the nested write so the length prefix covers
               // exactly this level.
-              global::ProtoBuf.SubItemToken token = global::ProtoBuf.ProtoWriter.StartSubItem((object) level, writer);
+              global::ProtoBuf.SubItemToken token = global::ProtoBuf.ProtoWriter.StartSubItem(level, writer);
               
               DataBuilder.Write(level, writer);
               
@@ -220,50 +214,44 @@ public sealed class DataBuilder : global::ProtoBuf.Meta.TypeModel
                 
                 do
                 {
-                     List<Data.Level> items = values;
-                     
                      global::ProtoBuf.SubItemToken sub = global::ProtoBuf.ProtoReader.StartSubItem(reader);
                      // Each level is read into a fresh object, not into an existing array element.
                      Data.Level item = DataBuilder.Read((Data.Level) null, reader);
                      
                      global::ProtoBuf.ProtoReader.EndSubItem(sub, reader);
-                     items.Add(item);
+                     values.Add(item);
 
                 } while (reader.TryReadFieldHeader(field));
 
                 // Decoded levels are appended after any existing mazes rather than replacing them,
                 // so merging into a populated Package grows the array. Example: 3 existing plus 2
                 // read gives a 5-element array, existing ones first.
-                Data.Level[] levelArray1 = mazes;
-                int index;
+                int length;
 
                 if (mazes == null)
-                    index = 0;
+                    length = 0;
                 else
-                    index = levelArray1.Length;
+                    length = mazes.Length;
                 
-                int num1 = index;
-                Data.Level[] levelArray2 = new Data.Level[index + values.Count];
+                Data.Level[] levelArray = new Data.Level[length + values.Count];
                 
-                if (num1 != 0)
-                   mazes.CopyTo((Array) levelArray2, 0);
+                if (length != 0)
+                   mazes.CopyTo(levelArray, 0);
                 
-                values.CopyTo(levelArray2, num1);
+                values.CopyTo(levelArray, length);
 
-                Data.Level[] levelArray3 = levelArray2;
-
-                if (levelArray3 != null)
-                   data.mazes = levelArray3;
+                if (levelArray != null)
+                   data.mazes = levelArray;
             }
             else if (field == 2)
             {
                 if (data == null)
                     global::ProtoBuf.ProtoReader.NoteObject(data = new Data.Package(), reader);
                 
-                int num1 = reader.ReadInt32();
+                int index = reader.ReadInt32();
                 
                 if (data != null)
-                  data.index = num1;
+                  data.index = index;
             }
             else
             {
@@ -281,9 +269,7 @@ public sealed class DataBuilder : global::ProtoBuf.Meta.TypeModel
 
     private static void Write(Data.PlayData pd, global::ProtoBuf.ProtoWriter pw)
     {
-        global::System.Type type;
-        object obj = (object) pd;
-        type = obj.GetType();
+        global::System.Type type = pd.GetType();
 
         if (type != typeof (Data.PlayData))
           global::ProtoBuf.Meta.TypeModel.ThrowUnexpectedSubtype(typeof (Data.PlayData), type);
@@ -328,9 +314,7 @@ public sealed class DataBuilder : global::ProtoBuf.Meta.TypeModel
 
     private static void Write(Data.Root r, global::ProtoBuf.ProtoWriter pw)
     {
-        global::System.Type type;
-        object obj = (object) r;
-        type = obj.GetType();
+        global::System.Type type = r.GetType();
 
         if (type != typeof (Data.Root))
            global::ProtoBuf.Meta.TypeModel.ThrowUnexpectedSubtype(typeof (Data.Root), type);
@@ -341,7 +325,7 @@ public sealed class DataBuilder : global::ProtoBuf.Meta.TypeModel
         if (data != null)
         {
           global::ProtoBuf.ProtoWriter.WriteFieldHeader(1, global::ProtoBuf.WireType.String, pw);
-          global::ProtoBuf.SubItemToken dataToken = global::ProtoBuf.ProtoWriter.StartSubItem((object) data, pw);
+          global::ProtoBuf.SubItemToken dataToken = global::ProtoBuf.ProtoWriter.StartSubItem(data, pw);
           DataBuilder.Write(data, pw);
           global::ProtoBuf.ProtoWriter.EndSubItem(dataToken, pw);
         }
@@ -350,17 +334,15 @@ public sealed class DataBuilder : global::ProtoBuf.Meta.TypeModel
 
         if (classic != null)
         {
-          Data.Package[] packageArray = classic;
-          
-          for (int index = 0; index < packageArray.Length; ++index)
+          for (int index = 0; index < classic.Length; ++index)
           {
-            Data.Package p = packageArray[index];
+            Data.Package p = classic[index];
 
             // As with mazes, null packages are dropped and later ones move up.
             if (p != null)
             {
               global::ProtoBuf.ProtoWriter.WriteFieldHeader(2, global::ProtoBuf.WireType.String, pw);
-              global::ProtoBuf.SubItemToken token = global::ProtoBuf.ProtoWriter.StartSubItem((object) p, pw);
+              global::ProtoBuf.SubItemToken token = global::ProtoBuf.ProtoWriter.StartSubItem(p, pw);
               
               DataBuilder.Write(p, pw);
               
@@ -387,10 +369,9 @@ public sealed class DataBuilder : global::ProtoBuf.Meta.TypeModel
                 Data.PlayData playData = DataBuilder.Read(data, reader);
 
                 global::ProtoBuf.ProtoReader.EndSubItem(sub, reader);
-                Data.PlayData level = playData;
 
-                if (level != null)
-                  root.data = level;
+                if (playData != null)
+                  root.data = playData;
             }
             else if (field == 2)
             {
@@ -407,39 +388,33 @@ public sealed class DataBuilder : global::ProtoBuf.Meta.TypeModel
                 
                 do
                 {
-                  List<Data.Package> items = list;
                   global::ProtoBuf.SubItemToken sub = global::ProtoBuf.ProtoReader.StartSubItem(reader);
 
                   Data.Package item = DataBuilder.Read((Data.Package) null, reader);
                   global::ProtoBuf.ProtoReader.EndSubItem(sub, reader);
                   
-                  items.Add(item);
+                  list.Add(item);
 
                 } while (reader.TryReadFieldHeader(field));
 
                 // Same append rule as Package.mazes: packages read here go after any already in
                 // root.classic.
-                Data.Package[] packageArray1 = classic;
-                
-                int index;
+                int length;
                 
                 if (classic == null)
-                   index = 0;
+                   length = 0;
                 else
-                   index = packageArray1.Length;
+                   length = classic.Length;
                 
-                int num = index;
-                Data.Package[] packageArray2 = new Data.Package[index + list.Count];
+                Data.Package[] packageArray = new Data.Package[length + list.Count];
                 
-                if (num != 0)
-                  classic.CopyTo((Array) packageArray2, 0);
+                if (length != 0)
+                  classic.CopyTo(packageArray, 0);
                 
-                list.CopyTo(packageArray2, num);
+                list.CopyTo(packageArray, length);
 
-                Data.Package[] packageArray3 = packageArray2;
-
-                if (packageArray3 != null)
-                  root.classic = packageArray3;
+                if (packageArray != null)
+                  root.classic = packageArray;
             }
             else
             {
@@ -498,20 +473,20 @@ public sealed class DataBuilder : global::ProtoBuf.Meta.TypeModel
         switch (key)
         {
           case 0:
-            return (object) DataBuilder.Read((Data.Level) value, source);
+            return DataBuilder.Read((Data.Level) value, source);
             
           case 1:
-            return (object) DataBuilder.Read((Data.Package) value, source);
+            return DataBuilder.Read((Data.Package) value, source);
             
           case 2:
-            return (object) DataBuilder.Read((Data.PlayData) value, source);
+            return DataBuilder.Read((Data.PlayData) value, source);
             
           case 3:
-            return (object) DataBuilder.Read((Data.Root) value, source);
+            return DataBuilder.Read((Data.Root) value, source);
             
           // An unknown key returns null and consumes no input.
           default:
-            return (object) null;
+            return null;
         }
     }
 
