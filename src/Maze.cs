@@ -306,7 +306,6 @@ public class Maze : MonoBehaviour
 
 	void InitializeMaze(Level level)
 	{
-		Point size = level.size;
 		Seed = level.seed;
 		Size = level.size;
 		LevelData = level;
@@ -578,7 +577,6 @@ public class Maze : MonoBehaviour
 		Vector3 cellPos = target.transform.position;
 		Vector3 targetPos = new Vector3( cellPos.x, cellPos.y, -3.0f );
 
-		float totalDistance = Vector3.Distance( cellPos, targetPos );
 		while( ball.transform.position != targetPos )
 		{
 			if( NeedPause )
@@ -721,7 +719,7 @@ public class Maze : MonoBehaviour
 		List<Cell> result = new List<Cell>();
 		List<DIR> directions = new List<DIR>();
 
-		Point nextPoint = currentCell.GetNextPoint(direction);
+		Point nextPoint;
 		result.Add( currentCell );
 		while( true )
 		{
@@ -993,14 +991,14 @@ public class Maze : MonoBehaviour
 		// Jump the hint count up to the share of the hint path the player has already followed.
 		// Example: 3 hints, 30-cell path, 15 matched cells gives (int)1.5 = 1, then 2 after the
 		// increment, so 20 cells are drawn.
-		if((float)HintUsedCount / (float)maxHintCount <= (float)count / (float)wayToGoalCells.Count)
-			HintUsedCount = (int)((float)count / (float)wayToGoalCells.Count * (float)maxHintCount);
+		if((float)HintUsedCount / maxHintCount <= (float)count / wayToGoalCells.Count)
+			HintUsedCount = (int)((float)count / wayToGoalCells.Count * maxHintCount);
 
 		HintUsedCount++;
 		
 		if( hintLine != null )
 		{
-			float progress = (float)wayToGoalCells.Count * (float)HintUsedCount / maxHintCount;
+			float progress = (float)wayToGoalCells.Count * HintUsedCount / maxHintCount;
 
 			DrawSolidLine( hintLine, progress * CellScale );
 		}
@@ -1111,9 +1109,9 @@ public class Maze : MonoBehaviour
 		// Rows are stored bottom-up (position y is y * CellScale), so UP adds one row. The result
 		// is not bounds-checked; callers check walls first.
 		case (int)Maze.DIR.UP:    return index + size.x;
-		case (int)Maze.DIR.RIGHT: return index = index + 1;
+		case (int)Maze.DIR.RIGHT: return index + 1;
 		case (int)Maze.DIR.DOWN:  return index - size.x;
-		case (int)Maze.DIR.LEFT:  return index = index - 1;
+		case (int)Maze.DIR.LEFT:  return index - 1;
 		}
 		Debugger.Assert(false, "Maze.GetNextCellIndexWithDirection : Wrong direction.");
 		

@@ -20,7 +20,7 @@ public class MazeGenerator
 		List<MazeGenerator.Cell> path = new List<MazeGenerator.Cell>();
 		List<int> stackForBackTracking = new List<int>();
 		List<int> holdIndexes = new List<int>();
-		MSRandom rand = new MSRandom((long)seed);
+		MSRandom rand = new MSRandom(seed);
 
 		#region Create Grid 배열
 		List<MazeGenerator.Cell> temp = new List<MazeGenerator.Cell>();
@@ -106,7 +106,7 @@ public class MazeGenerator
 		MazeGenerator.Cell[] grid = new MazeGenerator.Cell[size.x * size.y];
 		List<MazeGenerator.Cell> path = new List<MazeGenerator.Cell>();
 		List<int> stackForBackTracking = new List<int>();
-		MSRandom rand = new MSRandom((long)seed);
+		MSRandom rand = new MSRandom(seed);
 
 		#region Create Grid 배열
 		List<MazeGenerator.Cell> temp = new List<MazeGenerator.Cell>();
@@ -172,13 +172,13 @@ public class MazeGenerator
 		switch (direction)
 		{
 		case 0:
-			return index += size.x;
+			return index + size.x;
 		case 1:
-			return (index += 1);
+			return index + 1;
 		case 2:
-			return index -= size.x;
+			return index - size.x;
 		case 3:
-			return (index -= 1);
+			return index - 1;
 		default:
 			Debugger.Assert(false, "Maze.GetNextGridIndexWithDirection : Wrong direction.");
 			return -1;
@@ -217,7 +217,7 @@ public class MazeGenerator
 	/// </summary>
 	public MazeGenerator.Info GetMazeInfos(int seed, Point size, MazeGenerator.Cell[] cells)
 	{
-		MSRandom rand = new MSRandom((long)seed);
+		MSRandom rand = new MSRandom(seed);
 		int currentGridIndex = rand.Next((size.x * size.y) - 1); //시작점, 반가운 위치로 바꿀 수 있음
 		int prevDirection = -1;
 
