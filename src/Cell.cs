@@ -59,7 +59,7 @@ public class Cell : MonoBehaviour
 	/// Starts all OFF, the enum's zero value. These stay if Init gets an array whose length isn't
 	/// 4.
 	/// </summary>
-	private Cell.WALL[] wallStates = new Cell.WALL[4];
+	private Cell.WALL[] wallStates = new Cell.WALL[MAX_WALL_COUNT];
 
 	public void Init(int _index, Point _coordinate, Cell.WALL[] _wallState, Cell.TYPE _type)
 	{
@@ -119,12 +119,12 @@ public class Cell : MonoBehaviour
 	/// </summary>
 	protected void UpdateWalls(Cell.WALL[] _wallState)
 	{
-		if (_wallState.Length != 4)
+		if (_wallState.Length != MAX_WALL_COUNT)
 		{
 			return;
 		}
 
-		for (int i = 0; i < 4; ++i)
+		for (int i = 0; i < MAX_WALL_COUNT; ++i)
 		{
 			this.wallStates[i] = _wallState[i];
 		}

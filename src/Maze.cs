@@ -778,19 +778,19 @@ public class Maze : MonoBehaviour
 		// top row, right column, bottom row and left column.
 		if ( cell.Index / Size.x >= Size.y - 1 )
 		{
-			cell.walls[ 0 ].gameObject.SetActive( true );
+			cell.walls[ (int)DIR.UP ].gameObject.SetActive( true );
 		}
 		if ( cell.Index % Size.x >= Size.x - 1)
 		{
-			cell.walls[ 1 ].gameObject.SetActive( true );
+			cell.walls[ (int)DIR.RIGHT ].gameObject.SetActive( true );
 		}
 		if ( cell.Index / Size.x <= 0)
 		{
-			cell.walls[ 2 ].gameObject.SetActive( true );
+			cell.walls[ (int)DIR.DOWN ].gameObject.SetActive( true );
 		}
 		if ( cell.Index % Size.x <= 0 )
 		{
-			cell.walls[ 3 ].gameObject.SetActive( true );
+			cell.walls[ (int)DIR.LEFT ].gameObject.SetActive( true );
 		}
 	}
 

@@ -171,13 +171,13 @@ public class MazeGenerator
 	{
 		switch (direction)
 		{
-		case 0:
+		case (int)Maze.DIR.UP:
 			return index + size.x;
-		case 1:
+		case (int)Maze.DIR.RIGHT:
 			return index + 1;
-		case 2:
+		case (int)Maze.DIR.DOWN:
 			return index - size.x;
-		case 3:
+		case (int)Maze.DIR.LEFT:
 			return index - 1;
 		default:
 			Debugger.Assert(false, "Maze.GetNextGridIndexWithDirection : Wrong direction.");
@@ -190,21 +190,21 @@ public class MazeGenerator
 		List<int> directions = new List<int>();
 		if ((index + size.x) < (size.x * size.y) && !grid[index + size.x].didUse)
 		{
-			directions.Add(0);
+			directions.Add((int)Maze.DIR.UP);
 		}
 		// The modulo test stops rows wrapping. With width 4, index 3 is on the right edge and
 		// index 4 starts the next row.
 		if ((index % size.x) != size.x - 1 && !grid[index + 1].didUse)
 		{
-			directions.Add(1);
+			directions.Add((int)Maze.DIR.RIGHT);
 		}
 		if ((index - size.x) >= 0 && !grid[index - size.x].didUse)
 		{
-			directions.Add(2);
+			directions.Add((int)Maze.DIR.DOWN);
 		}
 		if ((index % size.x) != 0 && !grid[index - 1].didUse)
 		{
-			directions.Add(3);
+			directions.Add((int)Maze.DIR.LEFT);
 		}
 		return directions;
 	}
